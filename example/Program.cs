@@ -1,5 +1,4 @@
-// The start: plays the host's part for one form submission. An argument Name=Value sets the
-// action's property of that name, else it is a submitted field.
+// The start, as the host for one submission: Name=Value sets the action's property Name, else a field.
 namespace Example
 {
   using System;

@@ -5,6 +5,7 @@ namespace Sitecore.Support.Form.Submit
   using System.Collections.Generic;
   using System.Linq;
   using System.Text;
+  using System.Text.RegularExpressions;
   using System.Web;
   using Sitecore.Form.Core.Controls.Data;
   using Sitecore.Form.Core.Submit;
@@ -27,11 +28,13 @@ namespace Sitecore.Support.Form.Submit
           // Decode first so that characters submitted as HTML entities are checked as the
           // characters they stand for.
           var text = HttpUtility.HtmlDecode(fieldValue.Value.ToString());
+          var parts = new[] { text };
 
           // Values that start with an item tag have all item tags removed, so the tag brackets are
-          // not reported as unsafe characters.
+          // not reported as unsafe characters, nor encoded: the split keeps them at odd indices.
           if (text.StartsWith("<item>"))
           {
+            parts = Regex.Split(text, "(</?item>)");
             text = text.Replace("<item>", string.Empty).Replace("</item>", string.Empty);
           }
 
@@ -53,14 +56,18 @@ namespace Sitecore.Support.Form.Submit
 
           if (EnableEncodeUnsafeChars)
           {
-            var encoded = text;
+            var decoded = string.Concat(parts);
             for (var i = 0; i < unsafeCharsToArray.Length; i++)
             {
-              encoded = encoded.Replace(unsafeCharsToArray[i].ToString(), replacementChars[i]);
+              for (var j = 0; j < parts.Length; j += 2)
+              {
+                parts[j] = parts[j].Replace(unsafeCharsToArray[i].ToString(), replacementChars[i]);
+              }
             }
 
             // Only write the value back when encoding changed it.
-            if (!string.Equals(encoded, text, StringComparison.Ordinal))
+            var encoded = string.Concat(parts);
+            if (!string.Equals(encoded, decoded, StringComparison.Ordinal))
             {
               fieldValue.Value = encoded;
             }

@@ -1,5 +1,4 @@
-// A plain stand-in for the host platform's form types, which can't be had here: only what
-// AssessSecurityRisk uses. On a site the host's own assemblies stand in its place.
+// A plain stand-in for the host's form types, which can't be had here: only what the action uses.
 namespace Sitecore.Data
 {
   public class ID
@@ -9,7 +8,7 @@ namespace Sitecore.Data
 
 namespace Sitecore.Diagnostics
 {
-  // The action imports this namespace and calls nothing in it.
+  // Only imported by the action.
   internal class Namespace
   {
   }

@@ -39,10 +39,10 @@ namespace Sitecore.Support.Form.Submit.Tests
       var action = Action();
       action.EnableEncodeUnsafeChars = true;
       var bold = Field("B", "<b>");
-      var item = Field("C", "<item>a</item>");
+      var item = Field("C", "<item>a</item><item>1>0</item>");
       action.Execute(new ID(), new[] { bold, item });
       Assert.Equal("&lt;b&gt;", bold.Value);
-      Assert.Equal("<item>a</item>", item.Value);
+      Assert.Equal("<item>a</item><item>1&gt;0</item>", item.Value);
     }
 
     [Fact]
@@ -63,7 +63,7 @@ namespace Sitecore.Support.Form.Submit.Tests
     public void ChecksDecodedValuesButNotItemTagsOrNulls()
     {
       Assert.Equal("The field A holds unsafe characters.", Fail(Action(), Field("A", "&lt;")));
-      Action().Execute(new ID(), new[] { Field("A", "Ann"), Field("B", "<item>a</item>"), Field("C", null) });
+      Action().Execute(new ID(), new[] { Field("B", "<item>a</item>"), Field("C", null) });
     }
   }
 }

@@ -51,7 +51,7 @@ namespace Sitecore.Support.Form.Submit
             var s2 = new StringBuilder();
             unsafeCharsToArray.ToList().ForEach(a => s.Append(a + ","));
             replacementChars.ToList().ForEach(a => s2.Append(a + ","));
-            throw new ArgumentException("Web form validation parameters are incorrect + " + s.ToString() + " | " + s2.ToString());
+            throw new ArgumentException("Web form validation parameters are incorrect + " + s + " | " + s2);
           }
 
           if (EnableEncodeUnsafeChars)
@@ -85,7 +85,7 @@ namespace Sitecore.Support.Form.Submit
         // joined by commas.
         var failedMessage = FailedMessage ?? (lst.Count == 1 ? ResourceManager.Localize("VALIDATE_INPUT_FAILED") : ResourceManager.Localize("VALIDATE_INPUT_FAILED_MULTIPLE"));
 
-        throw new Exception(string.Format(failedMessage, string.Join(", ", lst.ToArray())));
+        throw new Exception(string.Format(failedMessage, string.Join(", ", lst)));
       }
     }
 

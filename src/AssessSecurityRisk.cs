@@ -19,15 +19,15 @@ namespace Sitecore.Support.Form.Submit
 
     public override void Execute(Sitecore.Data.ID formid, IEnumerable<ControlResult> fields)
     {
-      var lst = new List<string>();
+      var failedFields = new List<string>();
 
-      foreach (var fieldValue in fields)
+      foreach (var field in fields)
       {
-        if (fieldValue.Value != null)
+        if (field.Value != null)
         {
           // Decode first so that characters submitted as HTML entities are checked as the
           // characters they stand for.
-          var text = HttpUtility.HtmlDecode(fieldValue.Value.ToString());
+          var text = HttpUtility.HtmlDecode(field.Value.ToString());
           var parts = new[] { text };
 
           // Values that start with an item tag have all item tags removed, so the tag brackets are
@@ -40,28 +40,28 @@ namespace Sitecore.Support.Form.Submit
 
           // UnsafeChars is a pipe-separated list of entries. For example, "&lt;|&gt;" yields the
           // characters '<' and '>' here, and "&lt;" and "&gt;" below.
-          var unsafeCharsToArray = UnsafeChars.Split('|').Select(HttpUtility.HtmlDecode).Where(c => c.Length == 1).Select(c => c[0]).ToArray();
+          var unsafeChars = UnsafeChars.Split('|').Select(HttpUtility.HtmlDecode).Where(c => c.Length == 1).Select(c => c[0]).ToArray();
           var replacementChars = UnsafeChars.Split('|').Where(c => c.Length > 0).ToArray();
 
           // Index i pairs each character with its raw entry. Any entry that does not decode to
           // exactly one character breaks that pairing, so the setting is rejected.
-          if (unsafeCharsToArray.Length != replacementChars.Length)
+          if (unsafeChars.Length != replacementChars.Length)
           {
-            var s = new StringBuilder();
-            var s2 = new StringBuilder();
-            unsafeCharsToArray.ToList().ForEach(a => s.Append(a + ","));
-            replacementChars.ToList().ForEach(a => s2.Append(a + ","));
-            throw new ArgumentException("Web form validation parameters are incorrect + " + s + " | " + s2);
+            var charList = new StringBuilder();
+            var entryList = new StringBuilder();
+            unsafeChars.ToList().ForEach(a => charList.Append(a + ","));
+            replacementChars.ToList().ForEach(a => entryList.Append(a + ","));
+            throw new ArgumentException("Web form validation parameters are incorrect + " + charList + " | " + entryList);
           }
 
           if (EnableEncodeUnsafeChars)
           {
             var decoded = string.Concat(parts);
-            for (var i = 0; i < unsafeCharsToArray.Length; i++)
+            for (var i = 0; i < unsafeChars.Length; i++)
             {
               for (var j = 0; j < parts.Length; j += 2)
               {
-                parts[j] = parts[j].Replace(unsafeCharsToArray[i].ToString(), replacementChars[i]);
+                parts[j] = parts[j].Replace(unsafeChars[i].ToString(), replacementChars[i]);
               }
             }
 
@@ -69,23 +69,23 @@ namespace Sitecore.Support.Form.Submit
             var encoded = string.Concat(parts);
             if (!string.Equals(encoded, decoded, StringComparison.Ordinal))
             {
-              fieldValue.Value = encoded;
+              field.Value = encoded;
             }
           }
-          else if (text.IndexOfAny(unsafeCharsToArray) >= 0)
+          else if (text.IndexOfAny(unsafeChars) >= 0)
           {
-            lst.Add(fieldValue.FieldName);
+            failedFields.Add(field.FieldName);
           }
         }
       }
 
-      if (lst.Count > 0)
+      if (failedFields.Count > 0)
       {
         // A configured FailedMessage replaces the localized text. Its {0} receives the field names
         // joined by commas.
-        var failedMessage = FailedMessage ?? (lst.Count == 1 ? ResourceManager.Localize("VALIDATE_INPUT_FAILED") : ResourceManager.Localize("VALIDATE_INPUT_FAILED_MULTIPLE"));
+        var failedMessage = FailedMessage ?? (failedFields.Count == 1 ? ResourceManager.Localize("VALIDATE_INPUT_FAILED") : ResourceManager.Localize("VALIDATE_INPUT_FAILED_MULTIPLE"));
 
-        throw new Exception(string.Format(failedMessage, string.Join(", ", lst)));
+        throw new Exception(string.Format(failedMessage, string.Join(", ", failedFields)));
       }
     }
 
